@@ -40,7 +40,6 @@ namespace Autodesk.Revit.DB
 
     public class Plane
     {
-        internal XYZ Normal, Origin;
     }
 
     public class Curve
@@ -124,18 +123,15 @@ namespace Autodesk.Revit.DB
 
     public class SketchPlane : Element
     {
-        internal Plane Plane;
-
         public static SketchPlane Create(Document document, Plane plane)
         {
-            return document.Add(new SketchPlane { Plane = plane });
+            return document.Add(new SketchPlane());
         }
     }
 
     public class ModelCurve : Element
     {
         internal Curve Curve;
-        internal SketchPlane SketchPlane;
     }
 
     public enum ViewFamily { FloorPlan }
@@ -164,8 +160,6 @@ namespace Autodesk.Revit.DB
 
     public class ViewPlan : View
     {
-        internal ElementId LevelId;
-
         public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
         {
             ViewFamilyType type = document.GetElement(viewFamilyTypeId) as ViewFamilyType;
@@ -173,7 +167,7 @@ namespace Autodesk.Revit.DB
             {
                 throw new ArgumentException("The id is not a floor plan view family type.");
             }
-            return document.Add(new ViewPlan { LevelId = levelId });
+            return document.Add(new ViewPlan());
         }
     }
 }

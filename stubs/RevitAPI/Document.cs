@@ -161,7 +161,7 @@ namespace Autodesk.Revit.Creation
 
         public DB.ModelCurve NewModelCurve(DB.Curve curve, DB.SketchPlane sketchPlane)
         {
-            return document.Add(new DB.ModelCurve { Category = document.Lines, Curve = curve, SketchPlane = sketchPlane });
+            return document.Add(new DB.ModelCurve { Category = document.Lines, Curve = curve });
         }
     }
 
@@ -169,7 +169,7 @@ namespace Autodesk.Revit.Creation
     {
         public DB.Plane NewPlane(DB.XYZ normal, DB.XYZ origin)
         {
-            return new DB.Plane { Normal = normal, Origin = origin };
+            return new DB.Plane();
         }
     }
 }
