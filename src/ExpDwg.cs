@@ -46,9 +46,8 @@ namespace ToBMF
             if (line == null) { return; }  
             Element level = m_doc.GetElement(wall.LevelId);
 
-            // The box is taken in the active view, so what it contains depends on the view open
-            // when the command runs.
-            BoundingBoxXYZ bounding = wall.get_BoundingBox(m_doc.ActiveView);
+            // The model box, so the wall counts whatever view is open when the command runs.
+            BoundingBoxXYZ bounding = wall.get_BoundingBox(null);
 
             double step = 300;                  //分层高度
 
@@ -109,9 +108,8 @@ namespace ToBMF
                 if(null != lvl)
                 {
                     // SortedList orders the levels by elevation, lowest first, so the index used
-                    // for the Y shift follows height. Two levels with the same elevation make Add
-                    // throw an ArgumentException.
-                    slLvel.Add(lvl.Elevation, lvl);
+                    // for the Y shift follows height. Levels with the same elevation share one entry.
+                    slLvel[lvl.Elevation] = lvl;
                 }
             }
             
@@ -172,7 +170,8 @@ namespace ToBMF
                 }
 
 
-                Transaction transaction = new Transaction(m_doc, "CopyView");
+                // Disposing rolls the transaction back when a step below throws.
+                using Transaction transaction = new Transaction(m_doc, "CopyView");
                 transaction.Start();
 
                 FilteredElementCollector level = new FilteredElementCollector(this.m_doc).OfClass(typeof(Level));
@@ -278,8 +277,9 @@ namespace ToBMF
 
             m_doc = commandData.Application.ActiveUIDocument.Document;
 
-            // The group collects both inner transactions so they can be undone together.
-            TransactionGroup tg = new TransactionGroup(this.m_doc);
+            // The group collects both inner transactions so they can be undone together; disposing
+            // it rolls back what an early return or an exception leaves open.
+            using TransactionGroup tg = new TransactionGroup(this.m_doc);
             tg.Start();
 
 
@@ -297,13 +297,16 @@ namespace ToBMF
             string folder = Path.GetDirectoryName(sfd.FileName);
 
             string fileName = Path.GetFileName(sfd.FileName);
-            res = dwgExport(pan, ref message, folder, fileName);
+            res = pan == null ? Result.Failed : dwgExport(pan, ref message, folder, fileName);
 
             // Rolling back the group undoes the model lines and the new plan view, so the model is
             // left unchanged. The DWG already written to disk stays.
             tg.RollBack();
 
-            TaskDialog.Show("成功", "转换成功.");
+            if (res == Result.Succeeded)
+            {
+                TaskDialog.Show("成功", "转换成功.");
+            }
 
             return res;
         }

@@ -103,10 +103,10 @@ namespace Autodesk.Revit.DB
         internal Category Category;
         internal BoundingBoxXYZ Box;
 
-        // The box does not depend on the view here.
+        // There is no box in a view that hides the element's category.
         public BoundingBoxXYZ get_BoundingBox(View view)
         {
-            return Box;
+            return view != null && view.Hidden.Contains(Category) ? null : Box;
         }
     }
 

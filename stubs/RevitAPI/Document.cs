@@ -48,7 +48,7 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public View ActiveView { get; }
+        public View ActiveView { get; } = new View();
         public Settings Settings { get; } = new Settings();
         public Creation.Document Create => new Creation.Document(this);
         public ApplicationServices.Application Application { get; } = new ApplicationServices.Application();
@@ -95,7 +95,7 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
     }
 
-    public class TransactionGroup
+    public class TransactionGroup : IDisposable
     {
         readonly Document document;
         int count;
@@ -114,6 +114,11 @@ namespace Autodesk.Revit.DB
         public void RollBack()
         {
             document.Elements.RemoveRange(count, document.Elements.Count - count);
+        }
+
+        public void Dispose()
+        {
+            RollBack();
         }
     }
 

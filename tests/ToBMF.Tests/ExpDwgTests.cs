@@ -52,9 +52,10 @@ namespace ToBMF.Tests
         [Fact]
         public void ExportDrawsEachWallOncePerStraddledLevelAndRollsBack()
         {
-            // Levels out of elevation order; the second wall spans both levels, the third one's top
-            // touches the upper level's plane (3001).
-            Document document = Open("level 3000\nwall 0 0 100 0 500\n\nlevel 0\nwall 0 0 0 100 6000\nwall 5 5 6 6 3001\n");
+            // Levels out of elevation order, one of them twice; the second wall spans both levels, the
+            // third one's top touches the upper level's plane (3001). The active view hides the walls.
+            Document document = Open("level 3000\nwall 0 0 100 0 500\n\nlevel 0\nwall 0 0 0 100 6000\nwall 5 5 6 6 3001\nlevel 0\n");
+            document.ActiveView.SetVisibility(document.Settings.Categories[0], false);
             string path = NewPath();
 
             Assert.Equal(Result.Succeeded, Run(document, path, true));
