@@ -28,9 +28,9 @@ namespace ToBMF
         /// 创建一条线
         /// </summary>
         /// <param name="wall">A wall</param>
-        /// <param name="slLvel">A sorted level list</param>
+        /// <param name="sortedLevels">A sorted level list</param>
         /// <param name="skplane">Z=1. Plane</param>
-        public void CreateOneWallMidLine(Wall wall, SortedList slLvel, SketchPlane skplane)
+        public void CreateOneWallMidLine(Wall wall, SortedList sortedLevels, SketchPlane skplane)
         {
             // Z=1时。 该线就得Z的值为0
             //未考虑有斜墙情况
@@ -51,11 +51,11 @@ namespace ToBMF
 
             double step = 300;                  //分层高度
 
-            for (int i = 0; i < slLvel.Count; i++)
+            for (int i = 0; i < sortedLevels.Count; i++)
             {
                 //从底层开始
                 
-                Level lvl = slLvel.GetByIndex(i) as Level;
+                Level lvl = sortedLevels.GetByIndex(i) as Level;
 
                 // The test plane sits one unit above each level's elevation. A wall counts on that
                 // level only when its bounding box strictly straddles this plane, so a wall that
@@ -101,7 +101,7 @@ namespace ToBMF
 
             IList<Element> lst = fcLvl.ToElements();
 
-            SortedList slLvel = new SortedList();
+            SortedList sortedLevels = new SortedList();
 
             foreach(Level lvl in lst)
             {
@@ -109,7 +109,7 @@ namespace ToBMF
                 {
                     // SortedList orders the levels by elevation, lowest first, so the index used
                     // for the Y shift follows height. Levels with the same elevation share one entry.
-                    slLvel[lvl.Elevation] = lvl;
+                    sortedLevels[lvl.Elevation] = lvl;
                 }
             }
             
@@ -133,7 +133,7 @@ namespace ToBMF
                 {
                     Wall w = Ele as Wall;
 
-                    CreateOneWallMidLine(w, slLvel, sketchPlane);
+                    CreateOneWallMidLine(w, sortedLevels, sketchPlane);
                 }
                 
                     
