@@ -174,9 +174,9 @@ namespace ToBMF
                 using Transaction transaction = new Transaction(m_doc, "CopyView");
                 transaction.Start();
 
-                FilteredElementCollector level = new FilteredElementCollector(this.m_doc).OfClass(typeof(Level));
+                FilteredElementCollector fcLvl = new FilteredElementCollector(this.m_doc).OfClass(typeof(Level));
 
-                IList<Element> lvllist = level.ToElements();
+                IList<Element> lvllist = fcLvl.ToElements();
 
                 Categories categories = this.m_doc.Settings.Categories;
                 ViewPlan viewPlan = null;
@@ -290,14 +290,14 @@ namespace ToBMF
                 return res;
             }
 
-            ViewPlan pan = CopyView(ref message);
+            ViewPlan viewPlan = CopyView(ref message);
 
 
             // Export takes the folder and the file name separately.
             string folder = Path.GetDirectoryName(sfd.FileName);
 
             string fileName = Path.GetFileName(sfd.FileName);
-            res = pan == null ? Result.Failed : dwgExport(pan, ref message, folder, fileName);
+            res = viewPlan == null ? Result.Failed : dwgExport(viewPlan, ref message, folder, fileName);
 
             // Rolling back the group undoes the model lines and the new plan view, so the model is
             // left unchanged. The DWG already written to disk stays.
