@@ -44,7 +44,6 @@ namespace ToBMF
             Line line = loca.Curve as Line;        //获得墙体的线
 
             if (line == null) { return; }  
-            Element level = m_doc.GetElement(wall.LevelId);
 
             // The model box, so the wall counts whatever view is open when the command runs.
             BoundingBoxXYZ bounding = wall.get_BoundingBox(null);

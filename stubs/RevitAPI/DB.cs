@@ -118,7 +118,6 @@ namespace Autodesk.Revit.DB
     public class Wall : Element
     {
         public Location Location { get; internal set; }
-        public ElementId LevelId { get; internal set; }
     }
 
     public class SketchPlane : Element

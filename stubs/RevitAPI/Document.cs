@@ -36,7 +36,6 @@ namespace Autodesk.Revit.DB
                     Add(new Wall
                     {
                         Category = walls,
-                        LevelId = level.Id,
                         Location = new LocationCurve { Curve = Line.CreateBound(new XYZ(v[0], v[1], e), new XYZ(v[2], v[3], e)) },
                         Box = new BoundingBoxXYZ
                         {
